@@ -219,9 +219,9 @@ namespace WheelsOnRun
 				// finish out of view.
 				tabContents[currentTabIndex].anchoredPosition = switchToInactivePos;
 				
-				List<RectTransform> childRects = GetAllChildRects(tabContents[currentTabIndex]);
+				List<RectTransform> oldChildRects = GetAllChildRects(tabContents[currentTabIndex]);
 				
-				foreach (RectTransform child in childRects)
+				foreach (RectTransform child in oldChildRects)
 				{
 					child.DOScale(Vector3.zero, tweenSpeed).SetEase(easeType);
 				}
