@@ -366,13 +366,16 @@ namespace WheelsOnRun {
         }
 
         /// <summary>
-        /// Only brings values above 360 back down; negative overshoot from RotateOrbit stays as it
-        /// is.
+        /// Brings the yaw back into -180..180 after each orbit tween, so that the next RotateOrbit
+        /// finds the short way from there.
         /// </summary>
         private void ResetOrbit () {
 
-            if (orbitAngles.y > 360f) {
+            if (orbitAngles.y > 180f) {
                 orbitAngles.y -= 360f;
+            }
+            else if (orbitAngles.y < -180f) {
+                orbitAngles.y += 360f;
             }
 
         }
