@@ -101,8 +101,8 @@ namespace WheelsOnRun.Example
         /// </summary>
         static TabManager Menu(string prefix, RectTransform panel, bool horizontal)
         {
-            RectTransform menu = UI(prefix + "TabMenu", panel, 540f, 1700f, 3001f, 400f);
-            RectTransform tabs = UI(prefix + "Tabs", menu, 213.9f, 1700f, 1080f, 400f);
+            RectTransform menu = UI(prefix + "TabMenu", panel, 540f, 1700f, 2800f, 400f);
+            RectTransform tabs = UI(prefix + "Tabs", menu, 0f, 1700f, 1080f, 400f);
             ScrollRect scroll = UI(prefix + "Scroll", panel, 540f, 800f, 1080f, 1200f, typeof(ScrollRect)).GetComponent<ScrollRect>();
             TabManager manager = menu.gameObject.AddComponent<TabManager>();
             manager.horizontalRectContent = horizontal;
@@ -117,7 +117,7 @@ namespace WheelsOnRun.Example
                 Button button = UI(prefix + "Tab" + i, tabs, 200f + 400f * i, 1700f, 300f, 300f, typeof(Button)).GetComponent<Button>();
                 UI(prefix + "Tab" + i + "Icon", button.transform, 200f + 400f * i, -110f, 100f, 100f);
                 button.onClick.AddListener(() => manager.OnTabClicked(button));
-                RectTransform content = UI(prefix + "Content" + i, scroll.transform, 0f, 0f, 1080f, 800f,
+                RectTransform content = UI(prefix + "Content" + i, scroll.transform, 540f, 800f, 1080f, 800f,
                     horizontal ? typeof(HorizontalLayoutGroup) : typeof(GridLayoutGroup));
                 content.gameObject.SetActive(i == 0);
                 if (horizontal)
