@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     /// <summary>Unset, the value of a field left unset, eases as OutQuad, the library's default.</summary>
-    public enum Ease { Unset, Linear, OutQuad, InOutQuad, OutBounce }
+    public enum Ease { Unset, InOutQuad, OutBounce }
 
     public delegate void TweenCallback();
 
@@ -44,7 +44,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear: return t;
                 case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
                 case Ease.OutBounce:
                     if (t < 1f / 2.75f) { return 7.5625f * t * t; }
@@ -52,7 +51,7 @@ namespace DG.Tweening
                     if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
                     t -= 2.625f / 2.75f;
                     return 7.5625f * t * t + 0.984375f;
-                default: return t * (2f - t);
+                default: return t * (2f - t); // OutQuad
             }
         }
     }
