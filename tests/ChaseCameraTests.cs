@@ -13,9 +13,6 @@ namespace WheelsOnRun.Tests
         /// <summary>Where the rig stands for a focus: focusPoint - lookDirection * distance at the orbit angles.</summary>
         static Vector3 Look(Vector3 focus, float yaw = 0f) => focus - Quaternion.Euler(45f, yaw, 0f) * Vector3.forward * 5f;
 
-        internal static void SameRotation(Quaternion expected, Quaternion actual) =>
-            Assert.Equal(1f, System.MathF.Abs(expected.x * actual.x + expected.y * actual.y + expected.z * actual.z + expected.w * actual.w), 0.000001f);
-
         [Fact]
         public void RigFollowsThePlayerWithTheFocusLagging()
         {

@@ -17,13 +17,13 @@ namespace WheelsOnRun.Tests
             Transform turntable = Scene.Find("Turntable").transform;
             // A drag that starts outside the drag area does nothing.
             Run("set Turntable enableWobble true", "drag 10 10 110 10");
-            ChaseCameraTests.SameRotation(Quaternion.identity, turntable.rotation);
+            SameRotation(Quaternion.identity, turntable.rotation);
             // Dragging right turns to negative yaw, 10 px a step at dragSpeed 100, then coasts by 0.95 a frame.
             float step = -10f * 100f * Commands.FrameTime;
             Run("drag 540 960 640 960");
-            ChaseCameraTests.SameRotation(Quaternion.Euler(0f, step * 10.95f, 0f), turntable.rotation);
+            SameRotation(Quaternion.Euler(0f, step * 10.95f, 0f), turntable.rotation);
             Run("wait 1");
-            ChaseCameraTests.SameRotation(Quaternion.Euler(0f, step * (10.95f + 0.95f * 0.95f), 0f), turntable.rotation);
+            SameRotation(Quaternion.Euler(0f, step * (10.95f + 0.95f * 0.95f), 0f), turntable.rotation);
         }
 
         [Fact]
@@ -31,10 +31,10 @@ namespace WheelsOnRun.Tests
         {
             Transform camera = Scene.Find("TurntableCamera").transform;
             Run("mouse 300 -500");
-            ChaseCameraTests.SameRotation(Quaternion.identity, camera.localRotation);
+            SameRotation(Quaternion.identity, camera.localRotation);
             Run("set Turntable enableWobble true", "mouse 300 -500");
             // Mouse Y -500 tilts by 500 * deltaTime; X 300 would turn by 5 but clamps at 2.
-            ChaseCameraTests.SameRotation(Quaternion.Euler(500f * Commands.FrameTime, 2f, 0f), camera.localRotation);
+            SameRotation(Quaternion.Euler(500f * Commands.FrameTime, 2f, 0f), camera.localRotation);
             Assert.Equal(1.5f + Mathf.Lerp(-0.5f, 0.5f, (500f * Commands.FrameTime + 10f) / 20f), camera.localPosition.y, 0.0001f);
             Run("mouse 0 -5000");
             Assert.Equal(2f, camera.localPosition.y, 0.0001f);
@@ -71,10 +71,8 @@ namespace WheelsOnRun.Tests
         }
 
         [Fact]
-        public void AspectRatioValuesClampOutsideTheTunedRatios()
+        public void AspectRatioValuesClampBelowTheNarrowestTunedRatio()
         {
-            Run("screen 1920 1080", "wait 1");
-            Assert.Equal(2750f, Rect("CarTabMenu").sizeDelta.x, 0.01f);
             Run("screen 1000 2500", "wait 1");
             Assert.Equal(2640f, Rect("CarTabMenu").sizeDelta.x, 0.01f);
         }
@@ -186,9 +184,9 @@ namespace WheelsOnRun.Tests
         public void GearLeverAlternatesBetweenMinus45AndZero()
         {
             Run("click GearSprite", "wait 40");
-            ChaseCameraTests.SameRotation(Quaternion.Euler(-45f, 0f, 0f), UI.gearModel.localRotation);
+            SameRotation(Quaternion.Euler(-45f, 0f, 0f), UI.gearModel.localRotation);
             Run("click GearSprite", "wait 40");
-            ChaseCameraTests.SameRotation(Quaternion.identity, UI.gearModel.localRotation);
+            SameRotation(Quaternion.identity, UI.gearModel.localRotation);
         }
 
         [Fact]

@@ -26,5 +26,8 @@ namespace WheelsOnRun.Tests
             Assert.Equal(expected.y, actual.y, tolerance);
             Assert.Equal(expected.z, actual.z, tolerance);
         }
+
+        protected static void SameRotation(Quaternion expected, Quaternion actual) =>
+            Assert.Equal(1f, System.MathF.Abs(expected.x * actual.x + expected.y * actual.y + expected.z * actual.z + expected.w * actual.w), 0.000001f);
     }
 }
