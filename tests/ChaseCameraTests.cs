@@ -84,6 +84,10 @@ namespace WheelsOnRun.Tests
             Run("wait 61");
             Assert.False(Chase.cinematicMode);
             SameRotation(Quaternion.Euler(45f, 0f, 0f), Cam.rotation);
+            // A turn to the player after a move to the trigger also hands the rig back to the chase.
+            Run("gui 20 20", "wait 61", "gui 20 140", "wait 61");
+            Assert.False(Chase.cinematicMode);
+            Near(Look(Vector3.zero), Rig.position);
         }
 
         [Fact]

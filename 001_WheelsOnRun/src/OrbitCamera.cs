@@ -259,7 +259,9 @@ namespace WheelsOnRun {
             StartCutscene();
 
             if (s == "player") {
-                cam.DORotateQuaternion(lookRotation, rotateToCinematicSpeed).SetEase(Ease.InOutQuad).OnComplete(EndCutscene);
+                cam.DORotateQuaternion(lookRotation, rotateToCinematicSpeed).SetEase(Ease.InOutQuad).OnComplete(() => {
+                    EndCutscene(true);
+                });
                 Debug.Log("rotate to player");
             }
 
