@@ -156,17 +156,17 @@ namespace WheelsOnRun.Tests
         public void SwitchCustomizationMovesBetweenCockpitAndCar()
         {
             Run("click BackButton", "wait 90", "click SwitchButton");
-            Assert.False(Get<Button>("SwitchButton").interactable);
-            // A second click mid-switch is ignored.
-            Run("click SwitchButton", "wait 70");
-            Assert.True(UI.isCarSelecting && UI.wobble.enableWobble);
+            Assert.False(Get<Button>("SwitchButton").interactable || Get<Button>("BackButton").interactable);
+            // A second click or a back click mid-switch is ignored.
+            Run("click SwitchButton", "click BackButton", "wait 70");
+            Assert.True(UI.isCarSelecting && UI.wobble.enableWobble && !UI.isInGame);
             Assert.False(Active("WheelSprite") || Active("GearSprite") || Active("UICamera"));
             Assert.True(Active("TurntableSprite") && Active("TurntableCamera"));
             Assert.Equal(-5f, UI.cockpitModel.localPosition.x);
             Assert.Equal(0f, UI.carModel.position.x);
             Assert.Equal(1500f, Rect("CockpitPanel").anchoredPosition.x, 0.01f);
             Assert.Equal(540f, Rect("CarPanel").anchoredPosition.x, 0.01f);
-            Assert.True(Get<Button>("SwitchButton").interactable);
+            Assert.True(Get<Button>("SwitchButton").interactable && Get<Button>("BackButton").interactable);
 
             Run("set CarContent0 anchoredPosition 0,500", "click SwitchButton", "wait 70");
             Assert.False(UI.isCarSelecting || UI.wobble.enableWobble);

@@ -95,9 +95,10 @@ namespace WheelsOnRun
 
     public void SwitchCustomization()
     {
-      // The switch button stays disabled until the second tween's OnComplete, so a click
-      // mid-transition cannot start a second switch against half-moved panels.
+      // The switch and back buttons stay disabled until the second tween's OnComplete, so a click
+      // mid-transition cannot start a second switch or a fade against half-moved panels.
       switchButton.GetComponent<Button>().interactable = false;
+      backButton.GetComponent<Button>().interactable = false;
       if (isCarSelecting)
       {
         wheelSprite.gameObject.SetActive(true);
@@ -115,6 +116,7 @@ namespace WheelsOnRun
           cockpitModel.DOLocalMoveX(cockpitOriginalPosition.x, switchSpeed).SetEase(switchEaseType);
           cockpitPanel.DOAnchorPosX(panelXToPosition, switchSpeed).SetEase(switchEaseType).OnComplete(() => {
             switchButton.GetComponent<Button>().interactable = true;
+            backButton.GetComponent<Button>().interactable = true;
           });
           wobble.enableWobble = false;
           carTab.ResetTabAlignment();
@@ -136,6 +138,7 @@ namespace WheelsOnRun
           carModel.DOMoveX(0f, switchSpeed).SetEase(switchEaseType);
           carPanel.DOAnchorPosX(panelXToPosition, switchSpeed).SetEase(switchEaseType).OnComplete(() => {
             switchButton.GetComponent<Button>().interactable = true;
+            backButton.GetComponent<Button>().interactable = true;
           });
           wobble.enableWobble = true;
           cockpitTab.ResetTabAlignment();
