@@ -140,9 +140,12 @@ namespace WheelsOnRun.Tests
             Assert.Equal(0f, Get<Image>("Fade").color.a);
             Assert.True(Get<Button>("BackButton").interactable && Get<Button>("SwitchButton").interactable);
 
-            Run("click BackButton", "wait 90");
-            Assert.True(Active("InGameCamera"));
-            Assert.False(Active("UICamera") || Active("TurntableCamera") || Active("SwitchButton"));
+            // Leaving from the car view brings back the cockpit view's sprites.
+            Run("click SwitchButton", "wait 70", "click BackButton", "wait 90");
+            Assert.True(Active("InGameCamera") && Active("WheelSprite") && Active("GearSprite"));
+            Assert.False(Active("UICamera") || Active("TurntableCamera") || Active("SwitchButton") || Active("TurntableSprite"));
+            Assert.False(UI.isCarSelecting);
+            Assert.Equal(0f, UI.cockpitModel.localPosition.x);
             Assert.Equal(0f, Get<Camera>("UICamera").depth);
             Assert.Equal(1f, Get<Camera>("InGameCamera").depth);
             Assert.Equal(1 | 1 << 8 | 1 << 9 | 1 << 10, Get<Camera>("InGameCamera").cullingMask);

@@ -211,6 +211,9 @@ namespace WheelsOnRun
           // so the next menu visit starts in the cockpit view.
           if (isCarSelecting)
           {
+            wheelSprite.gameObject.SetActive(true);
+            gearSprite.gameObject.SetActive(true);
+            turnTableSprite.gameObject.SetActive(false);
             cockpitModel.DOLocalMoveX(cockpitOriginalPosition.x, switchSpeed).SetEase(switchEaseType);
             isCarSelecting = false;
           }
