@@ -163,6 +163,10 @@ namespace WheelsOnRun {
         /// </summary>
         public void TransitionToCurrent (int gear) {
 
+            if (currentMoveTween != null && currentMoveTween.IsActive() && !currentMoveTween.IsComplete()) {
+                currentMoveTween.Kill();
+            }
+
             // Execute transition to forward car target 
             if (gear == 1) {
                 currentMoveTween = transform.DOMove(lookPosition, 0.1f).SetEase(Ease.InOutQuad).OnComplete(() => {
