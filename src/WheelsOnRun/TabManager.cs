@@ -1,4 +1,3 @@
-using WheelsOnRun;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
 using TMPro;
-using WheelsOnRun;
 
 namespace WheelsOnRun
 {
