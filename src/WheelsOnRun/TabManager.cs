@@ -82,8 +82,6 @@ namespace WheelsOnRun
 		private void AdjustGridTabHolder()
 		{
 
-			float y = CalculateYPosition(currentAspectRatio);
-
 			foreach (RectTransform tab in tabContents)
 			{
 				float spacing = 0f;
@@ -102,11 +100,10 @@ namespace WheelsOnRun
 
 				float cellSize = grid.cellSize.x;
 
-				// This counts the grid's children, which are the cells, not columns. Example: 10
-				// cells with constraintCount 4 gives 3 rows.
-				int columns = grid.transform.childCount;
+				// Example: 10 cells with constraintCount 4 gives 3 rows.
+				int cellCount = grid.transform.childCount;
 				int constraintCount = grid.constraintCount;
-				int rows =  Mathf.CeilToInt(columns / (float) constraintCount);
+				int rows =  Mathf.CeilToInt(cellCount / (float) constraintCount);
 				// Adds one extra cell height and two spacings beyond the rows as margin. A
 				// constraintCount of 0 divides by zero and gives an infinite row count.
 				float totalHeight = (cellSize + spacing) * rows + cellSize + spacing * 2;
@@ -129,8 +126,7 @@ namespace WheelsOnRun
                 float totalWidth = 0f;
 				float tabContentHeight = 0f;
 
-				Rect rectTab = tab.rect;
-				tabContentHeight = rectTab.height;
+				tabContentHeight = tab.rect.height;
 
 				HorizontalOrVerticalLayoutGroup layout = tab.GetComponent<HorizontalOrVerticalLayoutGroup>();
 
@@ -230,11 +226,11 @@ namespace WheelsOnRun
 			// Select the new tab and change its color
 			SetTabColor(buttonList[currentTabIndex], selectedColor);
 			// Select Tab Button
-			RectTransform tabRect1 = buttonList[currentTabIndex].GetComponent<RectTransform>();
-			tabRect1.DOSizeDelta(new Vector2(tabRect1.sizeDelta.x, 400f), 0.3f).SetEase(easeType);
-			RectTransform tabChildRect1 = tabRect1.transform.GetChild(0).GetComponent<RectTransform>();
-			tabChildRect1.DOScale(new Vector3(1.4f, 1.4f, 1.4f), 0.3f).SetEase(easeType);
-			tabChildRect1.DOAnchorPosY(-140f, 0.3f).SetEase(easeType);
+			RectTransform newTabRect = buttonList[currentTabIndex].GetComponent<RectTransform>();
+			newTabRect.DOSizeDelta(new Vector2(newTabRect.sizeDelta.x, 400f), 0.3f).SetEase(easeType);
+			RectTransform newTabChildRect = newTabRect.transform.GetChild(0).GetComponent<RectTransform>();
+			newTabChildRect.DOScale(new Vector3(1.4f, 1.4f, 1.4f), 0.3f).SetEase(easeType);
+			newTabChildRect.DOAnchorPosY(-140f, 0.3f).SetEase(easeType);
 
 			//Choose text for inventoryjuice meter
 			TextMeshProUGUI textMeshJuice = inventoryText.GetComponent<TextMeshProUGUI>();
@@ -282,11 +278,10 @@ namespace WheelsOnRun
 
 			List<RectTransform> childRects = new List<RectTransform>();
 
-			foreach (RectTransform child1 in parentRect)
+			foreach (RectTransform child in parentRect)
 			{
-				childRects.Add(child1);
-				List<RectTransform> childRect1 = GetAllChildRects(child1);
-				childRects.AddRange(childRect1);
+				childRects.Add(child);
+				childRects.AddRange(GetAllChildRects(child));
 			}
 
 
