@@ -92,15 +92,13 @@ namespace WheelsOnRun {
 
         void Update () {
 
-            Vector2 input = orbitAngles;
-
             // Any change to orbitAngles, including each step of a RotateOrbit tween, starts a
             // fresh rotation tween toward the lookRotation from the last LateUpdate.
-            if (input.x != lastOrbit.x || input.y != lastOrbit.y) {
+            if (orbitAngles.x != lastOrbit.x || orbitAngles.y != lastOrbit.y) {
                 cam.DORotateQuaternion(lookRotation, rotateToCinematicSpeed).SetEase(ease);
             }
 
-            lastOrbit = input;
+            lastOrbit = orbitAngles;
 
        }
 
